@@ -34,8 +34,8 @@ foreach (var name in new[] { "UnlimitedCash", "InstantHealing", "EnableWandererC
 
 // A tiny world: the player's hero, clan and party, two towns and a few wanderers.
 var campaign = new Campaign();
-var empire = new CultureObject("empire", "Lucon", "Arenicos", "Ira");
-var sturgia = new CultureObject("sturgia", "Ulfar", "Svana");
+var empire = new CultureObject("empire", "Lucon", "Arenicos", "Ira") { IsMainCulture = true };
+var sturgia = new CultureObject("sturgia", "Ulfar", "Svana") { IsMainCulture = true };
 var clan = new Clan("player_clan", "Player Clan");
 var hero = new Hero("main_hero", "Player", empire, false, Occupation.Lord, 25) { Clan = clan };
 var party = new MobileParty("main_party") { LeaderHero = hero, Owner = hero, ActualClan = clan };

@@ -156,10 +156,18 @@ namespace DRADATO.ExtendedGameSettings
                 // Apply the chosen policy immediately (equivalent to "approving" it).
                 try
                 {
-                    // Adds the proposed policy straight to the kingdom without waiting for a vote.
-                    // Any exception here, including one from building the message, is swallowed by
-                    // the empty catch below.
-                    policyDecision.Kingdom.AddPolicy(policyDecision.Policy);
+                    // Adopts or abolishes the policy as proposed, without waiting for a vote, and
+                    // closes the decision. Any exception here, including one from building the
+                    // message, is swallowed by the empty catch below.
+                    if (policyDecision.IsInvertedDecision)
+                    {
+                        policyDecision.Kingdom.RemovePolicy(policyDecision.Policy);
+                    }
+                    else
+                    {
+                        policyDecision.Kingdom.AddPolicy(policyDecision.Policy);
+                    }
+                    policyDecision.Kingdom.RemoveDecision(policyDecision);
                     InformationManager.DisplayMessage(new InformationMessage(
                         $"[DRADATO] Dictator: Policy '{policyDecision.Policy.Name}' approved automatically",
                         Colors.Green));
@@ -239,7 +247,7 @@ namespace DRADATO.ExtendedGameSettings
                     int troopIndex = MobileParty.MainParty.MemberRoster.FindIndexOfTroop(troopElement.Character);
                     if (troopIndex >= 0)
                     {
-                        MobileParty.MainParty.MemberRoster.AddToCountsAtIndex(troopIndex, 0, 0, -troopElement.WoundedNumber);
+                        MobileParty.MainParty.MemberRoster.AddToCountsAtIndex(troopIndex, 0, -troopElement.WoundedNumber, 0);
                         healedCount += troopElement.WoundedNumber;
                     }
                 }

@@ -239,7 +239,7 @@ namespace DRADATO.ExtendedGameSettings
             {
                 // Get allowed cultures
                 var allowedCultures = ((GameType)Campaign.Current).ObjectManager.GetObjectTypeList<CultureObject>()
-                    .Where(c => c != null && IsCultureAllowed(c.StringId))
+                    .Where(c => c != null && c.IsMainCulture && IsCultureAllowed(c.StringId))
                     .ToList();
 
                 // With every culture disabled, or with both genders disabled just below, nothing
@@ -253,7 +253,7 @@ namespace DRADATO.ExtendedGameSettings
 
                 // Get templates
                 var templates = ((GameType)Campaign.Current).ObjectManager.GetObjectTypeList<CharacterObject>()
-                    .Where(t => t.Occupation == Occupation.Wanderer && t.Culture != null)
+                    .Where(t => t.Occupation == Occupation.Wanderer && t.Culture != null && !t.IsHero)
                     .ToList();
 
                 if (templates.Count == 0)

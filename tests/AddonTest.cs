@@ -57,7 +57,7 @@ namespace DRADATO.ExtendedGameSettings.Tests
         protected void StartCampaign()
         {
             Campaign = new Campaign();
-            Empire = new CultureObject("empire", "Lucon", "Arenicos");
+            Empire = new CultureObject("empire", "Lucon", "Arenicos") { IsMainCulture = true };
             PlayerClan = new Clan("player_clan", "Player Clan");
             MainHero = new Hero("main_hero", "Player", Empire, false, Occupation.Lord, 30) { Clan = PlayerClan };
             MainParty = new MobileParty("main_party") { LeaderHero = MainHero, Owner = MainHero, ActualClan = PlayerClan };

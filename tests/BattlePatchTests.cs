@@ -115,6 +115,9 @@ namespace DRADATO.ExtendedGameSettings.Tests
             Hit(_enemy, _player, 30);
             Hit(_enemy, _farEnemy, 30, isMissile: true);
             Assert.Equal(290 - 60, _enemy.Health);
+            _farEnemy.Health = 40;
+            Hit(_enemy, _player, 30, isMissile: true);
+            Assert.False(_farEnemy.IsActive());
         }
 
         [Fact]

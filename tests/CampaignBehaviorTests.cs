@@ -48,7 +48,7 @@ namespace DRADATO.ExtendedGameSettings.Tests
             DailyTick();
 
             var element = MainParty.MemberRoster.GetTroopRoster()[1];
-            Assert.Equal((10, 0), (element.Number, element.WoundedNumber));
+            Assert.Equal((10, 0, 0), (element.Number, element.WoundedNumber, element.Xp));
             Assert.Equal(100, MainHero.HitPoints);
             Assert.Contains("Dr Feel Good healed 5 units", Messages);
         }
@@ -212,10 +212,16 @@ namespace DRADATO.ExtendedGameSettings.Tests
             Assert.Empty(otherKingdom.ActivePolicies);
             Assert.Empty(kingdom.ActivePolicies);
 
-            CampaignEvents.KingdomDecisionAdded.Invoke(new KingdomPolicyDecision(PlayerClan, policy), true);
+            var adopt = new KingdomPolicyDecision(PlayerClan, policy);
+            kingdom.UnresolvedDecisions.Add(adopt);
+            CampaignEvents.KingdomDecisionAdded.Invoke(adopt, true);
 
             Assert.Equal(new[] { policy }, kingdom.ActivePolicies);
+            Assert.Empty(kingdom.UnresolvedDecisions);
             Assert.Contains("Policy 'Land Tax' approved automatically", Messages);
+
+            CampaignEvents.KingdomDecisionAdded.Invoke(new KingdomPolicyDecision(PlayerClan, policy, true), true);
+            Assert.Empty(kingdom.ActivePolicies);
         }
 
         [Fact]

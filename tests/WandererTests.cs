@@ -18,7 +18,7 @@ namespace DRADATO.ExtendedGameSettings.Tests
         public WandererTests()
         {
             StartCampaign();
-            _sturgia = new CultureObject("sturgia", "Ulfar");
+            _sturgia = new CultureObject("sturgia", "Ulfar") { IsMainCulture = true };
             new Settlement("town_third", "Third", new Town());
             Settings.EnableWandererControl = true;
         }
@@ -130,6 +130,11 @@ namespace DRADATO.ExtendedGameSettings.Tests
         {
             new CharacterObject("imperial_wanderer", "Drifter", Empire, true, Occupation.Wanderer);
             new CharacterObject("imperial_man", "Drifter", Empire, false, Occupation.Wanderer);
+            Wanderer("hired", null, _sturgia, isFemale: true).CompanionOf = PlayerClan;
+            foreach (var id in new[] { "looters", "sea_raiders", "forest_bandits", "mountain_bandits", "desert_bandits", "steppe_bandits", "neutral_culture" })
+            {
+                new CultureObject(id, "Outlaw");
+            }
             Settings.WCAllowEmpire = false;
             Settings.WCAllowMale = false;
             Settings.WCMinWandererAge = 16;

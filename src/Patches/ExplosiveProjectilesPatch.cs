@@ -69,6 +69,7 @@ namespace DRADATO.ExtendedGameSettings.Patches {
                 int splashDamage = (int)(ExplosionBaseDamage * (1.0f - dist / ExplosionRadius));
                 if (splashDamage > 0) {
                     agent.Health -= splashDamage;
+                    if (agent.Health <= 0f) agent.Die(blow);
                 }
             }
         }

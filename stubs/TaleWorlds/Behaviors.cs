@@ -192,12 +192,18 @@ namespace TaleWorlds.CampaignSystem.Election
 
     public class KingdomPolicyDecision : KingdomDecision
     {
-        public KingdomPolicyDecision(Clan proposerClan, PolicyObject policy) : base(proposerClan)
+        public KingdomPolicyDecision(Clan proposerClan, PolicyObject policy, bool isInvertedDecision = false) : base(proposerClan)
         {
             Policy = policy;
+            IsInvertedDecision = isInvertedDecision;
         }
 
         public PolicyObject Policy { get; }
+
+        /// <summary>
+        /// The proposal is to abolish the policy rather than to adopt it.
+        /// </summary>
+        public bool IsInvertedDecision { get; }
     }
 
     /// <summary>

@@ -235,6 +235,11 @@ namespace TaleWorlds.CampaignSystem
         /// The first names given to heroes of this culture.
         /// </summary>
         public IReadOnlyList<string> Names { get; }
+
+        /// <summary>
+        /// One of the realms' cultures, not a bandit or neutral one.
+        /// </summary>
+        public bool IsMainCulture { get; set; }
     }
 
     /// <summary>
@@ -248,7 +253,7 @@ namespace TaleWorlds.CampaignSystem
         }
 
         internal CharacterObject(string stringId, string name, CultureObject culture, bool isFemale, Occupation occupation, Hero heroObject)
-            : base(stringId, heroObject == null)
+            : base(stringId)
         {
             Name = new TextObject(name);
             Culture = culture;
@@ -395,9 +400,14 @@ namespace TaleWorlds.CampaignSystem
 
         public TextObject Name { get; }
         public List<PolicyObject> ActivePolicies { get; } = new List<PolicyObject>();
+        public List<KingdomDecision> UnresolvedDecisions { get; } = new List<KingdomDecision>();
         public List<Clan> Clans => MBObjectManager.Instance.GetObjectTypeList<Clan>().Where(c => c.Kingdom == this).ToList();
 
         public void AddPolicy(PolicyObject policy) => ActivePolicies.Add(policy);
+
+        public void RemovePolicy(PolicyObject policy) => ActivePolicies.Remove(policy);
+
+        public void RemoveDecision(KingdomDecision kingdomDecision) => UnresolvedDecisions.Remove(kingdomDecision);
 
         public bool IsAtWarWith(IFaction other) => FactionManager.IsAtWarAgainstFaction(this, other);
     }

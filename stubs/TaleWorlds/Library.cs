@@ -153,13 +153,10 @@ namespace TaleWorlds.ObjectSystem
     /// </summary>
     public abstract class MBObjectBase
     {
-        protected MBObjectBase(string stringId, bool register = true)
+        protected MBObjectBase(string stringId)
         {
             StringId = stringId;
-            if (register)
-            {
-                MBObjectManager.Instance?.RegisterObject(this);
-            }
+            MBObjectManager.Instance?.RegisterObject(this);
         }
 
         public string StringId { get; }

@@ -131,10 +131,10 @@ namespace TaleWorlds.CampaignSystem.Roster
                 _elements.Add(new TroopRosterElement { Character = character });
                 index = _elements.Count - 1;
             }
-            AddToCountsAtIndex(index, count, 0, woundedCount);
+            AddToCountsAtIndex(index, count, woundedCount, 0);
         }
 
-        public void AddToCountsAtIndex(int index, int countChange, int xpChange, int woundedCountChange)
+        public void AddToCountsAtIndex(int index, int countChange, int woundedCountChange, int xpChange)
         {
             var element = _elements[index];
             element.Number += countChange;
