@@ -87,7 +87,7 @@ namespace DRADATO.ExtendedGameSettings
 
                 if (Settings.KnowItAll)
                 {
-                    SetAllSkillsTo450();
+                    SetAllSkillsToKnowItAllLevel();
                 }
 
                 if (Settings.MaxReputation)
@@ -367,10 +367,10 @@ namespace DRADATO.ExtendedGameSettings
 		}
 
 		/// <summary>
-		/// The target level comes from KnowItAllSkillLevel, not a fixed 450. Skills are only
-		/// raised, never lowered, so a skill of 500 stays 500 with a target of 450.
+		/// The target level comes from KnowItAllSkillLevel. Skills are only raised, never
+		/// lowered, so a skill of 500 stays 500 with a target of 450.
 		/// </summary>
-		private void SetAllSkillsTo450()
+		private void SetAllSkillsToKnowItAllLevel()
 		{
 			if (Hero.MainHero == null) return;
 
@@ -458,7 +458,7 @@ namespace DRADATO.ExtendedGameSettings
 
 				int totalAdded = 0;
 				var templates = CraftingTemplate.All;
-				var roster = CraftingPiece.All;
+				var pieces = CraftingPiece.All;
 
 				// Templates missing from the dictionary get an empty list first. Every non-default
 				// piece is then added under every template. With 5 templates and 300 such pieces,
@@ -470,7 +470,7 @@ namespace DRADATO.ExtendedGameSettings
 						openedPartsDict[template] = new List<CraftingPiece>();
 					}
 
-					foreach (var piece in roster)
+					foreach (var piece in pieces)
 					{
 						if (piece.IsGivenByDefault) continue; // already unlocked
 						if (!openedPartsDict[template].Contains(piece))

@@ -36,7 +36,7 @@ namespace DRADATO.ExtendedGameSettings.Patches {
 
     // No fog of war (party range): armies, bandits, caravans visible on map.
     [HarmonyPatch(typeof(DefaultMapVisibilityModel), "GetPartySpottingRange")]
-    public class FogOfWarRange2Patch {
+    public class FogOfWarRangePatch {
         static void Postfix(ref ExplainedNumber __result) {
             // Replacing the ExplainedNumber throws away the game's computed value together with
             // any factors already added to it.
