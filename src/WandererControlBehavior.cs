@@ -28,7 +28,7 @@ namespace DRADATO.ExtendedGameSettings
         /// Looked up on every access; it can be null, and the event handlers check for that before
         /// any refresh runs.
         /// </summary>
-        private Settings S => GlobalSettings<Settings>.Instance;
+        private Settings Settings => GlobalSettings<Settings>.Instance;
 
         public override void RegisterEvents()
         {
@@ -51,13 +51,13 @@ namespace DRADATO.ExtendedGameSettings
 
         private void OnSessionLaunched(CampaignGameStarter starter)
         {
-            if (S == null || !S.EnableWandererControl)
+            if (Settings == null || !Settings.EnableWandererControl)
                 return;
 
             // A count of zero means the handler below never refreshes and the game's own wanderer
             // handling is left alone.
-            string mode = S.WCWandererCount > 0
-                ? $"{S.WCWandererCount} wanderers per town"
+            string mode = Settings.WCWandererCount > 0
+                ? $"{Settings.WCWandererCount} wanderers per town"
                 : "default game behavior";
 
             InformationManager.DisplayMessage(new InformationMessage(
@@ -75,9 +75,9 @@ namespace DRADATO.ExtendedGameSettings
             if (settlement == null || !settlement.IsTown)
                 return;
 
-            // These checks are what let RefreshWanderersInSettlement use S without a null check of
-            // its own.
-            if (S == null || !S.EnableWandererControl || S.WCWandererCount == 0 || !S.WCRefreshOnVisit)
+            // These checks are what let RefreshWanderersInSettlement use Settings without a null
+            // check of its own.
+            if (Settings == null || !Settings.EnableWandererControl || Settings.WCWandererCount == 0 || !Settings.WCRefreshOnVisit)
                 return;
 
             // Refresh wanderers for this settlement when player visits
@@ -88,11 +88,11 @@ namespace DRADATO.ExtendedGameSettings
         {
             try
             {
-                int targetCount = S.WCWandererCount;
-                int minAge = S.WCMinWandererAge;
+                int targetCount = Settings.WCWandererCount;
+                int minAge = Settings.WCMinWandererAge;
                 // Raises a maximum set below the minimum; with a minimum of 30 and a maximum of
                 // 25, only heroes aged exactly 30 pass the age filter.
-                int maxAge = Math.Max(minAge, S.WCMaxWandererAge);
+                int maxAge = Math.Max(minAge, Settings.WCMaxWandererAge);
 
                 // Get wanderers currently in this settlement
                 var currentWanderers = Hero.AllAliveHeroes
@@ -142,7 +142,7 @@ namespace DRADATO.ExtendedGameSettings
                 // When this is on, the picks are spread across cultures first. For example, with a
                 // target of 4 and candidates from only two cultures, one random hero is taken from
                 // each culture and the other two slots are filled at random from everyone left.
-                if (S.WCOneCulturePerWanderer)
+                if (Settings.WCOneCulturePerWanderer)
                 {
                     selected = new List<Hero>();
 
@@ -238,7 +238,7 @@ namespace DRADATO.ExtendedGameSettings
             try
             {
                 // Get allowed cultures
-                var allowedCultures = ((GameType)Campaign.Current).ObjectManager.GetObjectTypeList<CultureObject>()
+                var allowedCultures = Campaign.Current.ObjectManager.GetObjectTypeList<CultureObject>()
                     .Where(c => c != null && c.IsMainCulture && IsCultureAllowed(c.StringId))
                     .ToList();
 
@@ -248,11 +248,11 @@ namespace DRADATO.ExtendedGameSettings
                     return newWanderers;
 
                 // Get allowed genders
-                if (!S.WCAllowMale && !S.WCAllowFemale)
+                if (!Settings.WCAllowMale && !Settings.WCAllowFemale)
                     return newWanderers;
 
                 // Get templates
-                var templates = ((GameType)Campaign.Current).ObjectManager.GetObjectTypeList<CharacterObject>()
+                var templates = Campaign.Current.ObjectManager.GetObjectTypeList<CharacterObject>()
                     .Where(t => t.Occupation == Occupation.Wanderer && t.Culture != null && !t.IsHero)
                     .ToList();
 
@@ -264,9 +264,9 @@ namespace DRADATO.ExtendedGameSettings
                     var culture = allowedCultures.GetRandomElement();
                     // With both genders allowed the choice is a coin flip; otherwise the gender is
                     // the single one allowed, because the early return above rules out neither.
-                    bool isFemale = S.WCAllowFemale && S.WCAllowMale
+                    bool isFemale = Settings.WCAllowFemale && Settings.WCAllowMale
                         ? MBRandom.RandomFloat < 0.5f
-                        : S.WCAllowFemale;
+                        : Settings.WCAllowFemale;
 
                     var matching = templates
                         .Where(t => t.Culture == culture && t.IsFemale == isFemale)
@@ -290,7 +290,7 @@ namespace DRADATO.ExtendedGameSettings
                     if (template != null)
                     {
                         // Create new hero with configured age range
-                        int age = GetRandomAgeBetween(S.WCMinWandererAge, S.WCMaxWandererAge);
+                        int age = GetRandomAgeBetween(Settings.WCMinWandererAge, Settings.WCMaxWandererAge);
                         // The hero is created in this settlement at the chosen age;
                         // GetRandomAgeBetween also enforces the coming-of-age floor.
                         var hero = HeroCreator.CreateSpecialHero(template, settlement, null, null, age);
@@ -332,13 +332,13 @@ namespace DRADATO.ExtendedGameSettings
         private bool IsCultureAllowed(string cultureStringId)
         {
             string id = cultureStringId.ToLower();
-            if (id.Contains("empire")) return S.WCAllowEmpire;
-            if (id.Contains("sturgia")) return S.WCAllowSturgia;
-            if (id.Contains("aserai")) return S.WCAllowAserai;
-            if (id.Contains("vlandia")) return S.WCAllowVlandia;
-            if (id.Contains("khuzait")) return S.WCAllowKhuzait;
-            if (id.Contains("battania")) return S.WCAllowBattania;
-            if (id.Contains("nord")) return S.WCAllowNord;
+            if (id.Contains("empire")) return Settings.WCAllowEmpire;
+            if (id.Contains("sturgia")) return Settings.WCAllowSturgia;
+            if (id.Contains("aserai")) return Settings.WCAllowAserai;
+            if (id.Contains("vlandia")) return Settings.WCAllowVlandia;
+            if (id.Contains("khuzait")) return Settings.WCAllowKhuzait;
+            if (id.Contains("battania")) return Settings.WCAllowBattania;
+            if (id.Contains("nord")) return Settings.WCAllowNord;
             // Any culture whose identifier contains none of the keys is always allowed, so the
             // culture toggles never exclude it.
             return true; // Unknown culture, allow
@@ -351,8 +351,8 @@ namespace DRADATO.ExtendedGameSettings
         private List<Hero> ApplyGenderFilter(List<Hero> wanderers)
         {
             return wanderers.Where(h =>
-                (h.IsFemale && S.WCAllowFemale) ||
-                (!h.IsFemale && S.WCAllowMale)
+                (h.IsFemale && Settings.WCAllowFemale) ||
+                (!h.IsFemale && Settings.WCAllowMale)
             ).ToList();
         }
 
@@ -374,8 +374,7 @@ namespace DRADATO.ExtendedGameSettings
 
             // With bounds of 20 and 40, ageRange is 20 and RandomInt receives 21, so the offset
             // added to 20 is drawn with the top age included.
-            int age = adultAge + MBRandom.RandomInt(ageRange + 1);
-            return age;
+            return adultAge + MBRandom.RandomInt(ageRange + 1);
         }
     }
 }

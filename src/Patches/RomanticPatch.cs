@@ -33,7 +33,7 @@ namespace DRADATO.ExtendedGameSettings.Patches {
     public class BirthControlPatch {
         static bool Prefix(Hero hero) {
             if (!GlobalSettings<Settings>.Instance.BirthControl) return true;
-            if (hero == Hero.MainHero || hero == (Hero.MainHero?.Spouse)) {
+            if (hero == Hero.MainHero || hero == Hero.MainHero?.Spouse) {
                 // Returning false skips CheckOffspringsToDeliver for this hero on this call, so no
                 // delivery happens for them. The Type array picks the overload that takes a single
                 // Hero.

@@ -51,7 +51,7 @@ namespace DRADATO.ExtendedGameSettings.Patches {
             if (__instance == null || !__instance.IsPlayerControlled) return true;
             // Returning false makes Harmony skip SetActionChannel entirely, so the striked
             // animation is never applied. Calls without that flag go through unchanged.
-            if ((int)additionalFlags != 0 && (additionalFlags & AnimFlags.amf_priority_striked) != 0) {
+            if (additionalFlags != 0 && (additionalFlags & AnimFlags.amf_priority_striked) != 0) {
                 return false;
             }
             return true;
